@@ -30,11 +30,10 @@ namespace Melvetix.WebApi.Shared.Utility
             }
             catch (WebException ex)
             {
-                // Only failures that carry a response are read and logged. Timeouts and connection
-                // errors go straight up.
+                // Only failures that carry a response are read and logged (the body can be read
+                // only once, so the log reads it). Timeouts and connection errors go straight up.
                 if (ex.Response != null)
                 {
-                    UpdateResponseInfoFromHttpResponse(ex.Response as HttpWebResponse, ref responseInfo);
                     LogWebException(ex);
                 }
 
