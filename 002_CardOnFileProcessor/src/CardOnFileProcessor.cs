@@ -211,7 +211,7 @@ namespace CardOnFileProcessor
             // is passed along, after the warning above is set.
             dtable = GetCardOnFile(_cardOnFileRequest, authorization);
 
-            dgResult.DataSource = "";
+            dgResult.DataSource = null;
 
             dgResult.DataSource = dtable;
 
@@ -530,8 +530,8 @@ namespace CardOnFileProcessor
             lblWarning.Text = "";
             lblFileProcess.Text = "";
             btnSaveFile.Hide();
-            dgUploadFile.DataSource = "";
-            dgResult.DataSource = "";
+            dgUploadFile.DataSource = null;
+            dgResult.DataSource = null;
             dgResult.Hide();
             btnProcessFile.Hide();
         }

@@ -1,0 +1,7 @@
+namespace CardOnFileProcessor.Objects.Token
+{
+    public class CoFTokenResponse
+    {
+        public string AccessToken { get; set; }
+    }
+}

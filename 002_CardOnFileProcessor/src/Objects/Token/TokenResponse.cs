@@ -1,0 +1,7 @@
+namespace CardOnFileProcessor.Objects.Token
+{
+    public class TokenResponse
+    {
+        public string AccessToken { get; set; }
+    }
+}
