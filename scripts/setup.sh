@@ -14,3 +14,19 @@ fi
 
 # DateTimeExtensions asks for the Windows zone id; Mono looks it up as a file of the zone database.
 ln -sfn America/Phoenix "/usr/share/zoneinfo/US Mountain Standard Time"
+
+# The payment gateway stand-in: a CA that Mono trusts, a certificate for the dev gateway hosts, and the
+# dev host of the shipped key (environment 3) pointed at this machine.
+certs=/var/lib/backend-gateway
+if [ ! -f "$certs/server.pem" ]; then
+    mkdir -p "$certs"
+    openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=Payments Dev Test CA" \
+        -keyout "$certs/ca.key" -out "$certs/ca.pem" 2>/dev/null
+    openssl req -newkey rsa:2048 -nodes -subj "/CN=*.payments-dev.example" \
+        -keyout "$certs/server.key" -out "$certs/server.csr" 2>/dev/null
+    printf 'subjectAltName=DNS:*.payments-dev.example\nbasicConstraints=CA:FALSE\nextendedKeyUsage=serverAuth\n' > "$certs/server.ext"
+    openssl x509 -req -in "$certs/server.csr" -CA "$certs/ca.pem" -CAkey "$certs/ca.key" -CAcreateserial \
+        -days 825 -extfile "$certs/server.ext" -out "$certs/server.pem" 2>/dev/null
+fi
+cert-sync --quiet --user "$certs/ca.pem"
+grep -q "gateway3.payments-dev.example" /etc/hosts || echo "127.0.0.1 gateway3.payments-dev.example" >> /etc/hosts

@@ -6,4 +6,5 @@ bash scripts/setup.sh >/dev/null
 . scripts/services.sh
 dotnet build 002_CardOnFileProcessor/CardOnFileProcessor.csproj -v q -nologo
 start_display
+start_gateway
 mono 002_CardOnFileProcessor/bin/Debug/net48/CardOnFileProcessor.exe

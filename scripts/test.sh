@@ -5,11 +5,18 @@ cd "$(dirname "$0")/.."
 bash scripts/setup.sh >/dev/null || exit 1
 . scripts/services.sh
 start_display
+start_gateway
+dotnet build tests/BackEnd.Tests -v q -nologo || exit 1
 
-dotnet test tests/BackEnd.Tests 2>&1 | tee /tmp/backend-test.log
-status=${PIPESTATUS[0]}
-summary=$(grep -E "Failed: +[0-9]+, Passed: +[0-9]+" /tmp/backend-test.log | tail -1)
-failed=$(echo "$summary" | sed -E 's/.*Failed: +([0-9]+).*/\1/')
-passed=$(echo "$summary" | sed -E 's/.*Passed: +([0-9]+).*/\1/')
-echo "${passed:-0} passed, ${failed:-0} failed"
+# Once System.Web's HttpRuntime has started in a process, Mono's WinForms no longer shows a hidden
+# window again, so the window tests run in a test process of their own.
+log=$(mktemp)
+status=0
+for filter in "FullyQualifiedName!~CardOnFileTests" "FullyQualifiedName~CardOnFileTests"; do
+    dotnet test tests/BackEnd.Tests --no-build --filter "$filter" 2>&1 | tee -a "$log"
+    [ "${PIPESTATUS[0]}" -eq 0 ] || status=1
+done
+passed=$(grep -oE "Passed: +[0-9]+" "$log" | awk '{s += $2} END {print s + 0}')
+failed=$(grep -oE "Failed: +[0-9]+" "$log" | awk '{s += $2} END {print s + 0}')
+echo "$passed passed, $failed failed"
 exit $status

@@ -203,12 +203,14 @@ namespace CardOnFileProcessor
             }
             else
             {
+                // No token: no row is sent, and the main window comes back with the warning.
+                processingForm.Close();
+                this.Visible = true;
                 lblWarning.Text = "Bad credentials!!";
                 btnProcessFile.Focus();
+                return;
             }            
 
-            // The request goes out even when no authorization was returned. Then the empty string
-            // is passed along, after the warning above is set.
             dtable = GetCardOnFile(_cardOnFileRequest, authorization);
 
             dgResult.DataSource = null;
@@ -546,17 +548,17 @@ namespace CardOnFileProcessor
 
             var apkItems = apk.Split('-');            
 
-            // The key is split on '-', so it needs at least seven segments: segment 5 must parse
-            // as an integer and segment 6 must be non-empty, or this throws. For a key ending
-            // "-41-P1", the product id is 41 and the environment type is "P".
-            _environmentType = Convert.ToString(apkItems[6]).Substring(0, 1);
-            _productId = int.Parse(apkItems[5]);
+            // The key is split on '-' into eight segments: segment 6 must parse as an integer and
+            // segment 7 must be non-empty, or this throws. For a key ending "-41-P1", the product
+            // id is 41 and the environment type is "P".
+            _environmentType = Convert.ToString(apkItems[7]).Substring(0, 1);
+            _productId = int.Parse(apkItems[6]);
 
             if (_environmentType == "D")
             {
                 // The environment number is set only when the type is "D". For "-4-D3" it becomes
                 // "3". For any other type it keeps its earlier value, which is null on first use.
-                _environment = (int.Parse(apkItems[6].Substring(1))).ToString();
+                _environment = (int.Parse(apkItems[7].Substring(1))).ToString();
             }
         }
     }

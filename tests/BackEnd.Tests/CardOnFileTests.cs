@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -46,7 +47,12 @@ namespace BackEnd.Tests
 
         public T Control<T>(string name) where T : Control { return Ui(() => (T)Window.Controls.Find(name, true)[0]); }
 
-        public void Click(string button) { Window.BeginInvoke((Action)(() => Control<Button>(button).PerformClick())); }
+        /// <summary>Clicks a button once it can take the click (the window is enabled again after a dialog).</summary>
+        public void Click(string button)
+        {
+            WaitFor(() => Ui(() => Control<Button>(button).CanSelect) ? "" : null);
+            Window.BeginInvoke((Action)(() => Control<Button>(button).PerformClick()));
+        }
 
         /// <summary>Waits for the modal file dialog, types the file name into it and confirms.</summary>
         public void AnswerFileDialog(string path)
@@ -66,11 +72,14 @@ namespace BackEnd.Tests
 
         static System.Collections.Generic.IEnumerable<Control> All(Control c) { return new[] { c }.Concat(c.Controls.Cast<Control>().SelectMany(All)); }
 
-        public void Dispose()
+        /// <summary>Clicks Exit; true once the window is closed and Program.Main has returned.</summary>
+        public bool Exit()
         {
             if (_thread.IsAlive) Click("btnExit");
-            Assert.True(_thread.Join(20000), "Exit closes the window and Program.Main returns");
+            return _thread.Join(20000);
         }
+
+        public void Dispose() { Exit(); }
     }
 
     public class CardOnFileTests
@@ -116,7 +125,7 @@ namespace BackEnd.Tests
         }
 
         [Fact]
-        public void ClearEmptiesGridsAndLabels()
+        public void ClearEmptiesGridsAndLabelsAndExitCloses()
         {
             using (var program = new RunningProgram())
             {
@@ -128,6 +137,68 @@ namespace BackEnd.Tests
                 Assert.Equal(0, program.Ui(() => program.Control<DataGridView>("dgUploadFile").RowCount));
                 Assert.Equal("", program.Control<Label>("lblFileProcess").Text);
                 Assert.False(program.Ui(() => program.Control<Button>("btnProcessFile").Visible));
+
+                Assert.True(program.Exit());
+            }
+        }
+
+        static string[][] ProcessFile(RunningProgram program, string csv)
+        {
+            Upload(program, csv);
+            program.Click("btnProcessFile");
+            RunningProgram.WaitFor(() => program.Ui(() => program.Control<Button>("btnSaveFile").Visible) ? "" : null);
+            return program.Ui(() => program.Control<DataGridView>("dgResult").Rows.Cast<DataGridViewRow>()
+                .Select(r => new[] { r.Cells["CardOnFileToken"].Value.ToString(), r.Cells["Status"].Value.ToString() }).ToArray());
+        }
+
+        [Fact]
+        public void ProcessFileGetsOneTokenPerCardAndMarksRefusedCards()
+        {
+            using (var program = new RunningProgram())
+            {
+                var rows = ProcessFile(program, Csv("1,Ann,Lee,4111111111111111,3,2030,P1", "2,Bob,Ray,4111111111111112,3,2030,P2",
+                    "3,Cy,Day,5500000000000004,12,30,P3", "4,Di,Fox,4111111111111111,11,2031,P4"));
+
+                Assert.Equal(new[] { "Processed", "Invalid Card Information", "Processed", "Processed" }, rows.Select(r => r[1]));
+                Assert.Equal(new[] { false, true, false, false }, RedRows(program, "dgResult"));
+                Assert.Matches("^[0-9A-F]{32}$", rows[0][0]);
+                Assert.Equal(rows[0][0], rows[3][0]);
+                Assert.NotEqual(rows[0][0], rows[2][0]);
+                Assert.Equal("", rows[1][0]);
+                Assert.StartsWith("Processed file: ", program.Control<Label>("lblFileProcess").Text);
+            }
+        }
+
+        [Fact]
+        public void ProcessFileWithRefusedCredentialsSendsNoRow()
+        {
+            var settings = ConfigurationManager.AppSettings;
+            using (var program = new RunningProgram(() => new global::CardOnFileProcessor.CardOnFileProcessor(settings["APK"], settings["ClientId"], "not-the-secret")))
+            {
+                Upload(program, Csv("1,Ann,Lee,4111111111111111,3,2030,P1"));
+                program.Click("btnProcessFile");
+                program.Settle();
+                Assert.Equal("Bad credentials!!", program.Control<Label>("lblWarning").Text);
+                Assert.Equal(0, program.Ui(() => program.Control<DataGridView>("dgResult").RowCount));
+                Assert.False(program.Ui(() => program.Control<Button>("btnSaveFile").Visible));
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is global::CardOnFileProcessor.Forms.ProcessingForm);
+            }
+        }
+
+        [Fact]
+        public void SaveFileWritesTheResultGridAsCsv()
+        {
+            using (var program = new RunningProgram())
+            {
+                var rows = ProcessFile(program, Csv("1,Ann,Lee,4111111111111111,3,2030,P1", "2,Bob,Ray,4111111111111112,3,2030,P2"));
+                string saved = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".csv");
+                program.Click("btnSaveFile");
+                program.AnswerFileDialog(saved);
+                RunningProgram.WaitFor(() => File.Exists(saved) ? File.ReadAllLines(saved) : null);
+                program.Ui(() => 0);
+
+                Assert.Equal(new[] { Header + ",CardOnFileToken,Status,", "1,Ann,Lee,4111111111111111,3,2030,P1," + rows[0][0] + ",Processed,",
+                    "2,Bob,Ray,4111111111111112,3,2030,P2,,Invalid Card Information," }, File.ReadAllLines(saved));
             }
         }
     }

@@ -39,7 +39,6 @@ namespace BackEnd.Tests
         }
     }
 
-    [Collection("Trace")]
     public class LibraryTests
     {
         [Fact]

@@ -32,7 +32,6 @@ namespace BackEnd.Tests
         protected override void Dispose(bool disposing) { Trace.Listeners.Remove(this); base.Dispose(disposing); }
     }
 
-    [Collection("Trace")]
     public class WebTests
     {
         /// <summary>A worker request that carries request headers, as IIS would hand them in.</summary>
