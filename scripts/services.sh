@@ -31,3 +31,17 @@ wait_port() {
     echo "nothing listens on port $1" >&2
     return 1
 }
+
+# MariaDB with the database and account of the SQL Server stand-in, then the stand-in on port 14330.
+start_sql_server() {
+    pgrep -x mariadbd >/dev/null || service mariadb start >/dev/null
+    for _ in $(seq 100); do mariadb -e "SELECT 1" >/dev/null 2>&1 && break; sleep 0.2; done
+    mariadb -e "CREATE DATABASE IF NOT EXISTS backend;
+        CREATE USER IF NOT EXISTS 'backend'@'localhost' IDENTIFIED BY 'backend';
+        GRANT ALL ON backend.* TO 'backend'@'localhost';"
+    dotnet build stubs/SqlServerTds -v q -nologo >/dev/null
+    dotnet stubs/SqlServerTds/bin/Debug/net10.0/SqlServerTds.dll 14330 \
+        "Server=/run/mysqld/mysqld.sock;Protocol=Unix;User ID=backend;Password=backend;Database=backend;AllowUserVariables=true" &
+    pids+=($!)
+    wait_port 14330
+}

@@ -6,6 +6,7 @@ bash scripts/setup.sh >/dev/null || exit 1
 . scripts/services.sh
 start_display
 start_gateway
+start_sql_server
 dotnet build tests/BackEnd.Tests -v q -nologo || exit 1
 
 # Once System.Web's HttpRuntime has started in a process, Mono's WinForms no longer shows a hidden
