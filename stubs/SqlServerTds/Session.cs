@@ -188,7 +188,7 @@ public class Session(TcpClient client, string mariaDbConnectionString)
     /// <summary>Runs one call on MariaDB and writes its results, output values and done tokens.</summary>
     void Execute(string text, List<TdsParameter> parameters, TokenWriter reply, bool remoteCall, CommandType commandType = CommandType.Text)
     {
-        var command = new MySqlCommand(text, _db) { CommandType = commandType };
+        using var command = new MySqlCommand(text, _db) { CommandType = commandType };
         var sent = new List<(TdsParameter Tds, MySqlParameter Db)>();
         foreach (var p in parameters ?? new List<TdsParameter>())
         {
