@@ -117,7 +117,7 @@ public class Session(TcpClient client, string mariaDbConnectionString)
         _db = new MySqlConnection(mariaDbConnectionString);
         _db.Open();
         reply.EnvChange(1, TokenWriter.BVarChar(_db.Database), TokenWriter.BVarChar("master"));
-        reply.EnvChange(7, TokenWriter.BVarByte(TdsValue.Collation), TokenWriter.BVarByte(Array.Empty<byte>()));
+        reply.EnvChange(7, TokenWriter.BVarByte(TdsType.Collation), TokenWriter.BVarByte(Array.Empty<byte>()));
         var ack = new MemoryStream();
         ack.Write(new byte[] { 1, 0x74, 0, 0, 4 });
         ack.Write(TokenWriter.BVarChar("Microsoft SQL Server"));
@@ -231,7 +231,7 @@ public class Session(TcpClient client, string mariaDbConnectionString)
                     if (tds.Output) reply.ReturnValue(ordinal, tds, db.Value);
                     ordinal++;
                 }
-                reply.Token(0x79, BitConverter.GetBytes(0));
+                reply.ReturnStatus(0);
                 reply.Done(0xFE, affected >= 0 ? DoneCount : (ushort)0, OtherCommand, Math.Max(affected, 0));
             }
             else

@@ -37,6 +37,8 @@ public class TdsType
     const byte IntN = 0x26, BitN = 0x68, FloatN = 0x6D, DecimalN = 0x6A, NumericN = 0x6C, DateTimeN = 0x6F,
         GuidN = 0x24, NVarChar = 0xE7, VarChar = 0xA7, VarBinary = 0xA5;
     static readonly DateTime SqlEpoch = new DateTime(1900, 1, 1);
+    /// <summary>SQL_Latin1_General_CP1_CI_AS.</summary>
+    public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
     public byte Code;
     public int Length;
@@ -85,7 +87,7 @@ public class TdsType
         if (Variable)
         {
             writer.Write((ushort)Length);
-            if (Code != VarBinary) writer.Write(TdsValue.Collation);
+            if (Code != VarBinary) writer.Write(Collation);
         }
         else
         {
@@ -183,12 +185,6 @@ public class TdsType
     }
 }
 
-public static class TdsValue
-{
-    /// <summary>SQL_Latin1_General_CP1_CI_AS.</summary>
-    public static readonly byte[] Collation = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
-}
-
 /// <summary>Collects the tokens of one response.</summary>
 public class TokenWriter
 {
@@ -202,7 +198,9 @@ public class TokenWriter
     public static byte[] BVarChar(string text) => new[] { (byte)text.Length }.Concat(Encoding.Unicode.GetBytes(text)).ToArray();
     public static byte[] BVarByte(byte[] bytes) => new[] { (byte)bytes.Length }.Concat(bytes).ToArray();
 
-    public void Token(byte token, byte[] data) { _writer.Write(token); if (token != 0x79) _writer.Write((ushort)data.Length); _writer.Write(data); }
+    public void Token(byte token, byte[] data) { _writer.Write(token); _writer.Write((ushort)data.Length); _writer.Write(data); }
+
+    public void ReturnStatus(int status) { _writer.Write((byte)0x79); _writer.Write(status); }
 
     public void EnvChange(byte type, byte[] newValue, byte[] oldValue) => Token(0xE3, new[] { type }.Concat(newValue).Concat(oldValue).ToArray());
 
