@@ -123,10 +123,20 @@ namespace BackEnd.Tests
             Assert.True(bitmap.GetPixel(200, 10).R > 200 && bitmap.GetPixel(200, 10).B > 200);
             Assert.True(bitmap.GetPixel(200, 200).B > 200 && bitmap.GetPixel(200, 200).R < 50);
 
-            // libgdiplus reads its own JPEGs back at 0 dpi, which SetResolution refuses, so the
-            // steps in between stay PNG here.
-            Assert.Equal(new Size(200, 100), ImageUtility.ToImage(ImageUtility.ScaleImage(Picture(1000, 500), 200, 200, ImageFormat.Png)).Size);
-            Assert.Equal(new Size(30, 20), ImageUtility.ToImage(ImageUtility.CropImage(Picture(100, 100), new Rectangle(10, 10, 30, 20), ImageFormat.Png)).Size);
+            Assert.Equal(new Size(200, 100), ImageUtility.ToImage(ImageUtility.ScaleImage(Picture(1000, 500), 200, 200)).Size);
+            Assert.Equal(new Size(30, 20), ImageUtility.ToImage(ImageUtility.CropImage(Picture(100, 100), new Rectangle(10, 10, 30, 20))).Size);
+
+            // Portrait results keep their orientation and the picture fills them, without bars.
+            AssertFilled(new Size(120, 240), ImageUtility.ScaleImage(Picture(240, 480), 120, 600, ImageFormat.Png));
+            AssertFilled(new Size(30, 40), ImageUtility.CropImage(Picture(100, 100), new Rectangle(10, 10, 30, 40), ImageFormat.Png));
+        }
+
+        static void AssertFilled(Size size, byte[] imageBytes)
+        {
+            var bitmap = (Bitmap)ImageUtility.ToImage(imageBytes);
+            Assert.Equal(size, bitmap.Size);
+            foreach (var point in new[] { new Point(3, size.Height / 2), new Point(size.Width - 4, size.Height / 2), new Point(size.Width / 2, 3), new Point(size.Width / 2, size.Height - 4) })
+                Assert.True(bitmap.GetPixel(point.X, point.Y).R < 50, point.ToString());
         }
 
         [Fact]

@@ -21,8 +21,8 @@ namespace Melvetix.WebApi.Shared.Utility
             int srcWidth = image.Width;
             int srcHeight = image.Height;
 
-            // For a portrait source the box is swapped, so its orientation follows the image.
-            if (srcWidth < srcHeight)
+            // For a portrait source a landscape box is swapped, so its orientation follows the image.
+            if (srcWidth < srcHeight && newWidth > newHeight)
             {
                 int t = newWidth;
                 newWidth = newHeight;
@@ -60,8 +60,10 @@ namespace Melvetix.WebApi.Shared.Utility
 
             // First image to contain resized picture
             var resized = new Bitmap(newWidth, newHeight, PixelFormat.Format24bppRgb);
-            // Maintain original resolution
-            resized.SetResolution(image.HorizontalResolution, image.VerticalResolution);
+            // Maintain original resolution where the source has one (libgdiplus reads 0 dpi for a
+            // JPEG without density units); otherwise the new bitmap keeps its own.
+            if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
+                resized.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             // Create the resized picture
             Graphics graph = Graphics.FromImage(resized);
             // Make background white
