@@ -199,7 +199,7 @@ public class Session(TcpClient client, string mariaDbConnectionString)
             command.Parameters.Add(dbParameter);
             sent.Add((p, dbParameter));
         }
-        byte doneInProc = remoteCall ? (byte)0xFF : (byte)0xFD;
+        byte doneInProc = remoteCall ? (byte)0xFF : (byte)0xFD, doneLast = remoteCall ? (byte)0xFE : (byte)0xFD;
         try
         {
             int affected;
@@ -232,15 +232,13 @@ public class Session(TcpClient client, string mariaDbConnectionString)
                     ordinal++;
                 }
                 reply.ReturnStatus(0);
-                reply.Done(0xFE, affected >= 0 ? DoneCount : (ushort)0, OtherCommand, Math.Max(affected, 0));
             }
-            else
-                reply.Done(0xFD, affected >= 0 ? DoneCount : (ushort)0, OtherCommand, Math.Max(affected, 0));
+            reply.Done(doneLast, affected >= 0 ? DoneCount : (ushort)0, OtherCommand, Math.Max(affected, 0));
         }
         catch (MySqlException ex)
         {
             reply.Error(ex.Number, ex.Message, commandType == CommandType.StoredProcedure ? text : "");
-            reply.Done(remoteCall ? (byte)0xFE : (byte)0xFD, DoneError, OtherCommand, 0);
+            reply.Done(doneLast, DoneError, OtherCommand, 0);
         }
     }
 }
