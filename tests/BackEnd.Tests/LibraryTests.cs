@@ -45,7 +45,11 @@ namespace BackEnd.Tests
         public void QualityHeaderFormPostAndRegexStrings()
         {
             var headers = new NameValueCollection { { "Accept-Language", "en-US,en;q=0.8,fr;q=0.9,de;q=x" } };
-            Assert.Equal(new[] { "en-US", "fr", "en" }, HttpHeaderStringWithQualityParser.ParseStringsWithQualityHeader(headers, "Accept-Language"));
+            var culture = Thread.CurrentThread.CurrentCulture;
+            // q values read the same under a culture with a decimal comma.
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { Assert.Equal(new[] { "en-US", "fr", "en" }, HttpHeaderStringWithQualityParser.ParseStringsWithQualityHeader(headers, "Accept-Language")); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
             Assert.Null(HttpHeaderStringWithQualityParser.GetPrimaryStringValue(headers, "Accept"));
 
             Assert.Equal("name=J%C3%B6rg%20%26%20Co&id=7", FormPostDataBuilder.ToFormPostFormat(new Dictionary<string, string> { { "name", "Jörg & Co" }, { "id", "7" } }));
@@ -68,6 +72,8 @@ namespace BackEnd.Tests
             Assert.NotEqual(hash, PasswordHelper.GetOAuthPasswordHash("card.user", "Secret"));
             Assert.Equal(64, Convert.FromBase64String(hash).Length);
             Assert.Equal(byte.MaxValue, PasswordHelper.Create512BitSalt("ab")[2]);
+            // Passwords that differ only in non-ASCII characters hash apart.
+            Assert.NotEqual(PasswordHelper.GetOAuthPasswordHash("card.user", "pässword"), PasswordHelper.GetOAuthPasswordHash("card.user", "pøssword"));
         }
 
         [Fact]
@@ -127,7 +133,9 @@ namespace BackEnd.Tests
             Assert.Equal(new Size(30, 20), ImageUtility.ToImage(ImageUtility.CropImage(Picture(100, 100), new Rectangle(10, 10, 30, 20))).Size);
 
             // Portrait results keep their orientation and the picture fills them, without bars.
-            AssertFilled(new Size(120, 240), ImageUtility.ScaleImage(Picture(240, 480), 120, 600, ImageFormat.Png));
+            byte[] scaled = ImageUtility.ScaleImage(Picture(240, 480), 120, 600, ImageFormat.Png);
+            AssertFilled(new Size(120, 240), scaled);
+            Assert.True(ImageFormat.Png.Equals(ImageUtility.ToImage(scaled).RawFormat));
             AssertFilled(new Size(30, 40), ImageUtility.CropImage(Picture(100, 100), new Rectangle(10, 10, 30, 40), ImageFormat.Png));
         }
 

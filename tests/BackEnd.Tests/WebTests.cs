@@ -57,8 +57,15 @@ namespace BackEnd.Tests
                 Assert.StartsWith("sync message", entry.Message);
                 Assert.Contains(entry.ActivityId.ToString(), trace.Text);
 
-                Logger.Info("async message");
-                Assert.True(trace.WaitFor("async message"));
+                // Built on a pool thread, the message still describes the caller's request.
+                HttpContext.Current = new HttpContext(new HeaderWorkerRequest());
+                try
+                {
+                    Logger.Info("async message");
+                    Assert.True(trace.WaitFor("User-Agent: tests"), trace.Text);
+                    Assert.Contains("async message", trace.Text);
+                }
+                finally { HttpContext.Current = null; }
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 
 namespace Melvetix.WebApi.Shared.Logging
@@ -68,33 +69,46 @@ namespace Melvetix.WebApi.Shared.Logging
             }
         }
 
+        // The message is built on a pool thread, where HttpContext.Current is not set, so the
+        // caller's request context is handed to it for the call.
+        private static LogDelegate WithRequestContext(LogDelegate log)
+        {
+            HttpContext context = HttpContext.Current;
+            return (message, category) =>
+            {
+                HttpContext.Current = context;
+                try { log(message, category); }
+                finally { HttpContext.Current = null; }
+            };
+        }
+
         public static void Debug(object message, string category = null)
         {
-            LogDelegate logDelegate = new LogDelegate(Logger.LogWriter.Debug);
+            LogDelegate logDelegate = WithRequestContext(Logger.LogWriter.Debug);
             logDelegate.BeginInvoke(message, category, new AsyncCallback(LogAsyncComplete), logDelegate);
         }
 
         public static void Error(object message, string category = null)
         {
-            LogDelegate logDelegate = new LogDelegate(Logger.LogWriter.Error);
+            LogDelegate logDelegate = WithRequestContext(Logger.LogWriter.Error);
             logDelegate.BeginInvoke(message, category, new AsyncCallback(LogAsyncComplete), logDelegate);
         }
 
         public static void Fatal(object message, string category = null)
         {
-            LogDelegate logDelegate = new LogDelegate(Logger.LogWriter.Fatal);
+            LogDelegate logDelegate = WithRequestContext(Logger.LogWriter.Fatal);
             logDelegate.BeginInvoke(message, category, new AsyncCallback(LogAsyncComplete), logDelegate);
         }
 
         public static void Info(object message, string category = null)
         {
-            LogDelegate logDelegate = new LogDelegate(Logger.LogWriter.Info);
+            LogDelegate logDelegate = WithRequestContext(Logger.LogWriter.Info);
             logDelegate.BeginInvoke(message, category, new AsyncCallback(LogAsyncComplete), logDelegate);
         }
 
         public static void Warn(object message, string category = null)
         {
-            LogDelegate logDelegate = new LogDelegate(Logger.LogWriter.Warn);
+            LogDelegate logDelegate = WithRequestContext(Logger.LogWriter.Warn);
             logDelegate.BeginInvoke(message, category, new AsyncCallback(LogAsyncComplete), logDelegate);
         }
 

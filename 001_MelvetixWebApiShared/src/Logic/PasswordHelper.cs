@@ -1,16 +1,20 @@
 using System;
 using System.Security.Cryptography;
+using System.Text;
 namespace Melvetix.WebApi.Shared.Logic
 {
     public class PasswordHelper
     {
         public static string GetOAuthPasswordHash(string userName, string password)
         {
-            var hmacsha512= CryptoHelper.GetHMACSHA512(Create512BitSalt(userName.Trim().ToLower()));
-            var passwordBytes = CryptoHelper.GetAsciiBytes(password);
-            var hashBytes = hmacsha512.ComputeHash(passwordBytes);
-            var result = hashBytes.ToBase64String();
-            return result;
+            using (var hmacsha512= CryptoHelper.GetHMACSHA512(Create512BitSalt(userName.Trim().ToLower())))
+            {
+                // UTF-8 keeps every character apart, and an ASCII password keeps its ASCII bytes.
+                var passwordBytes = Encoding.UTF8.GetBytes(password);
+                var hashBytes = hmacsha512.ComputeHash(passwordBytes);
+                var result = hashBytes.ToBase64String();
+                return result;
+            }
         }
         public static byte[] Create512BitSalt(string value)
         {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 
 namespace Melvetix.WebApi.Shared.Utility
@@ -38,8 +39,8 @@ namespace Melvetix.WebApi.Shared.Utility
                     // turning "q=0.8" into "0.8".
                     string qStr = qParamValuePair != null ? qParamValuePair.Trim().TrimStart("q=".ToCharArray()) : "1";
                     decimal quality;
-                    // Parsed with the current thread culture.
-                    if (decimal.TryParse(qStr, out quality))
+                    // q values always use a decimal point, so they are parsed with the invariant culture.
+                    if (decimal.TryParse(qStr, NumberStyles.Number, CultureInfo.InvariantCulture, out quality))
                     {
                         string key = inputParts[0].Trim();
                         stringValueQualityPairCollection.Add(new KeyValuePair<string, decimal>(key, quality));

@@ -65,35 +65,40 @@ namespace Melvetix.WebApi.Shared.Utility
             if (image.HorizontalResolution > 0 && image.VerticalResolution > 0)
                 resized.SetResolution(image.HorizontalResolution, image.VerticalResolution);
             // Create the resized picture
-            Graphics graph = Graphics.FromImage(resized);
-            // Make background white
-            graph.Clear(Color.White);
-            // New overall settings
-            graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            // Draw image
-            graph.DrawImage(image, new Rectangle(destinationX, destinationY, destinationWidth, destinationHeight), new Rectangle(sourceX, sourceY, srcWidth, srcHeight), GraphicsUnit.Pixel);
-            // Discard graph
-            graph.Dispose();
+            using (Graphics graph = Graphics.FromImage(resized))
+            {
+                // Make background white
+                graph.Clear(Color.White);
+                // New overall settings
+                graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                // Draw image
+                graph.DrawImage(image, new Rectangle(destinationX, destinationY, destinationWidth, destinationHeight), new Rectangle(sourceX, sourceY, srcWidth, srcHeight), GraphicsUnit.Pixel);
+            }
+            // The source is drawn, so it is released.
+            image.Dispose();
 
             // Encoded from the 24bpp canvas, so any transparency ends up white.
-            return ToByteArray(resized, format);
+            using (resized)
+                return ToByteArray(resized, format);
         }
 
         public static byte[] ScaleImage(byte[] imageBytes, int maxWidth, int maxHeight, ImageFormat format)
         {
-            Image image = ToImage(imageBytes);
-            return ScaleImage(image, maxWidth, maxHeight, format);
+            using (Image image = ToImage(imageBytes))
+                return ScaleImage(image, maxWidth, maxHeight, format);
         }
 
         public static byte[] ScaleImage(byte[] imageBytes, int maxWidth, int maxHeight)
         {
-            Image image = ToImage(imageBytes);
-            // The intermediate step keeps the source's own format.
-            byte[] firstResizedImageBytes = ScaleImage(image, maxWidth, maxHeight, image.RawFormat);
+            using (Image image = ToImage(imageBytes))
+            {
+                // The intermediate step keeps the source's own format.
+                byte[] firstResizedImageBytes = ScaleImage(image, maxWidth, maxHeight, image.RawFormat);
 
-            Image firstResizedImage = ToImage(firstResizedImageBytes);
-            // Resized again at its scaled size with the default format, so the result is JPEG.
-            return ResizeImage(firstResizedImageBytes, firstResizedImage.Width, firstResizedImage.Height);
+                using (Image firstResizedImage = ToImage(firstResizedImageBytes))
+                    // Resized again at its scaled size with the default format, so the result is JPEG.
+                    return ResizeImage(firstResizedImageBytes, firstResizedImage.Width, firstResizedImage.Height);
+            }
         }
 
         public static byte[] ScaleImage(Image image, int maxWidth, int maxHeight, ImageFormat format)
@@ -108,16 +113,16 @@ namespace Melvetix.WebApi.Shared.Utility
             var newWidth = (int)(image.Width * ratio);
             var newHeight = (int)(image.Height * ratio);
 
-            var newImage = new Bitmap(newWidth, newHeight);
+            using (var newImage = new Bitmap(newWidth, newHeight))
+            using (Graphics graph = Graphics.FromImage(newImage))
+            {
+                graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
+                graph.DrawImage(image, 0, 0, newWidth, newHeight);
 
-            Graphics graph = Graphics.FromImage(newImage);
-            graph.InterpolationMode = InterpolationMode.HighQualityBicubic;
-            graph.DrawImage(image, 0, 0, newWidth, newHeight);
-
-            var secondResizedImageBytes = ToByteArray(newImage, format);
-            // ResizeImage without a format returns JPEG, so format only affects the intermediate
-            // encoding.
-            return ResizeImage(secondResizedImageBytes, newImage.Width, newImage.Height);
+                var secondResizedImageBytes = ToByteArray(newImage, format);
+                // The result is encoded in the given format.
+                return ResizeImage(secondResizedImageBytes, newImage.Width, newImage.Height, format);
+            }
         }
 
         public static byte[] CropImage(Byte[] imageBytes, Rectangle cropRectangle, ImageFormat format = null)
@@ -125,9 +130,8 @@ namespace Melvetix.WebApi.Shared.Utility
             format = format ?? ImageFormat.Jpeg;
 
             // Get source image
-            Image image = ToImage(imageBytes);
-
-            return CropImage(image, cropRectangle, format);
+            using (Image image = ToImage(imageBytes))
+                return CropImage(image, cropRectangle, format);
         }
 
         /// <summary>
@@ -136,7 +140,7 @@ namespace Melvetix.WebApi.Shared.Utility
         public static byte[] CropImage(Image image, Rectangle cropRectangle, ImageFormat format)
         {
             // Create a crop image
-            var imgCrop = new Bitmap(cropRectangle.Width, cropRectangle.Height);
+            using (var imgCrop = new Bitmap(cropRectangle.Width, cropRectangle.Height))
             using (var gCrop = Graphics.FromImage(imgCrop))
             {
                 gCrop.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -162,13 +166,12 @@ namespace Melvetix.WebApi.Shared.Utility
 
         public static Image ToImage(Byte[] imageBytes)
         {
-            using (var ms = new MemoryStream(imageBytes))
-            {
-                // false turns off embedded colour management.
-                Image img = Image.FromStream(ms, false);
+            // The stream stays open: GDI+ reads from it for as long as the image lives.
+            var ms = new MemoryStream(imageBytes);
+            // false turns off embedded colour management.
+            Image img = Image.FromStream(ms, false);
 
-                return img;
-            }
+            return img;
         }
     }
 }

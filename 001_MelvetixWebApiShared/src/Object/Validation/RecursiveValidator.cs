@@ -27,7 +27,11 @@ namespace Melvetix.WebApi.Shared.Object.Validation
                 var collectionObjects = (IEnumerable)collectionProperty.GetValue(obj, null);
                 foreach (var collectionObject in collectionObjects)
                 {
-                    validationResults.AddRange(Validate(collectionObject));
+                    // A null element has nothing to validate, as with a null complex property.
+                    if (collectionObject != null)
+                    {
+                        validationResults.AddRange(Validate(collectionObject));
+                    }
                 }
             }
             //The rest of the properties
