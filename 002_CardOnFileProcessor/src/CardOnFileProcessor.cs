@@ -176,53 +176,68 @@ namespace CardOnFileProcessor
         private void btnProcessFile_Click(object sender, EventArgs e)
         {
             // The main form stays hidden while rows are sent one at a time on the UI thread. It
-            // comes back only after every row is done.
+            // comes back after every row is done, or when a step fails.
             this.Visible = false;
+            ProcessingForm processingForm = null;
 
-            // This must run before GetToken, because it fills in the environment fields and
-            // product id that the token call reads.
-            ValidateApk(_apk);
+            try
+            {
+                // This must run before GetToken, because it fills in the environment fields and
+                // product id that the token call reads.
+                ValidateApk(_apk);
 
-            ProcessingForm processingForm = new ProcessingForm();
+                processingForm = new ProcessingForm();
 
-            processingForm.Show();
+                processingForm.Show();
             
-            string authorization = GetToken();
+                string authorization = GetToken();
 
-            lblFileProcess.Text = "Processing file: " + filename;
+                lblFileProcess.Text = "Processing file: " + filename;
 
-            DataTable dtable = new DataTable();
+                DataTable dtable = new DataTable();
 
-            if (!String.IsNullOrEmpty(authorization))
-            {
-                _cardOnFileRequest.Environment = _environment;
-                _cardOnFileRequest.APK = _apk;
-                _cardOnFileRequest.EnvironmentType = _environmentType;
-                _cardOnFileRequest.ClientID = _clientId;
-                _cardOnFileRequest.Secret = _secret;
-            }
-            else
-            {
-                // No token: no row is sent, and the main window comes back with the warning.
+                if (!String.IsNullOrEmpty(authorization))
+                {
+                    _cardOnFileRequest.Environment = _environment;
+                    _cardOnFileRequest.APK = _apk;
+                    _cardOnFileRequest.EnvironmentType = _environmentType;
+                    _cardOnFileRequest.ClientID = _clientId;
+                    _cardOnFileRequest.Secret = _secret;
+                }
+                else
+                {
+                    // No token: no row is sent, and the main window comes back with the warning.
+                    processingForm.Close();
+                    this.Visible = true;
+                    lblWarning.Text = "Bad credentials!!";
+                    btnProcessFile.Focus();
+                    return;
+                }            
+
+                dtable = GetCardOnFile(_cardOnFileRequest, authorization);
+
+                dgResult.DataSource = null;
+
+                dgResult.DataSource = dtable;
+
                 processingForm.Close();
+
+                lblFileProcess.Text = "Processed file: " + filename ;
+
                 this.Visible = true;
-                lblWarning.Text = "Bad credentials!!";
-                btnProcessFile.Focus();
-                return;
-            }            
-
-            dtable = GetCardOnFile(_cardOnFileRequest, authorization);
-
-            dgResult.DataSource = null;
-
-            dgResult.DataSource = dtable;
-
-            processingForm.Close();
-
-            lblFileProcess.Text = "Processed file: " + filename ;
-
-            this.Visible = true;
-            btnSaveFile.Visible = true;            
+                btnSaveFile.Visible = true;            
+            }
+            catch (Exception ex)
+            {
+                // A failed step brings the main window back with the reason, and closes the
+                // processing form if it is open.
+                if (processingForm != null)
+                {
+                    processingForm.Close();
+                }
+                this.Visible = true;
+                lblWarning.Text = ex.Message;
+            }
         }
 
         private void btnSaveFile_Click(object sender, EventArgs e)
@@ -236,8 +251,7 @@ namespace CardOnFileProcessor
 
             if(saveFileDialog.ShowDialog() == DialogResult.OK)
             {
-                // If the delete fails, the error is shown and WriteAllLines still tries to write
-                // the file.
+                // If the delete fails, the error is shown and nothing is written.
                 if(File.Exists(saveFileDialog.FileName))
                 {
                     try
@@ -247,6 +261,7 @@ namespace CardOnFileProcessor
                     catch(IOException ex)
                     {
                         MessageBox.Show("It wasn't possible to write the data to the disk." + ex.Message);
+                        return;
                     }
                 }
 
@@ -279,36 +294,37 @@ namespace CardOnFileProcessor
         //This method extract data from CSV file and returns it to bind the grid view.
         private static DataTable GetDataTabletFromCSVFile(string csvFilePath)
         {
-            StreamReader sr = new StreamReader(csvFilePath);
-
-            // The first line is taken as the header row. Splitting on ',' ignores quoting, so a
-            // quoted comma shifts later fields.
-            string[] headers = sr.ReadLine().Split(',');
-
-            DataTable dtTable = new DataTable();
-
-            foreach(string header in headers)
+            using (StreamReader sr = new StreamReader(csvFilePath))
             {
-                dtTable.Columns.Add(header);
-            }
+                // The first line is taken as the header row. Splitting on ',' ignores quoting, so a
+                // quoted comma shifts later fields.
+                string[] headers = sr.ReadLine().Split(',');
 
-            while(!sr.EndOfStream)
-            {
-                string[] row = sr.ReadLine().Split(',');
+                DataTable dtTable = new DataTable();
 
-                DataRow dRow = dtTable.NewRow();
-
-                // A data line with fewer fields than the header throws IndexOutOfRange. Extra
-                // fields are dropped.
-                for(int i=0; i < headers.Length; i++)
+                foreach(string header in headers)
                 {
-                    dRow[i] = row[i];
+                    dtTable.Columns.Add(header);
                 }
 
-                dtTable.Rows.Add(dRow);
-            }
+                while(!sr.EndOfStream)
+                {
+                    string[] row = sr.ReadLine().Split(',');
 
-            return dtTable;
+                    DataRow dRow = dtTable.NewRow();
+
+                    // A data line with fewer fields than the header throws IndexOutOfRange. Extra
+                    // fields are dropped.
+                    for(int i=0; i < headers.Length; i++)
+                    {
+                        dRow[i] = row[i];
+                    }
+
+                    dtTable.Rows.Add(dRow);
+                }
+
+                return dtTable;
+            }
         }
 
         //This method extract data from Excel file and returns it to bind the grid view.
@@ -327,33 +343,37 @@ namespace CardOnFileProcessor
                                "Data Source=" + excelFilePath + ";Extended Properties=\"Excel 12.0;" +
                                 "HDR=No;IMEX=1\"";
 
-            OleDbConnection excelConnection = new OleDbConnection(connectionString);
-
-            excelConnection.Open();
-
-            excelSchema = excelConnection.GetSchema("Tables");
-
-            if(excelSchema.Rows.Count > 0)
+            using (OleDbConnection excelConnection = new OleDbConnection(connectionString))
             {
-                // Only the first table the schema lists is loaded.
-                sheetName = excelSchema.Rows[0]["TABLE_NAME"].ToString();
+                excelConnection.Open();
+
+                excelSchema = excelConnection.GetSchema("Tables");
+
+                if(excelSchema.Rows.Count > 0)
+                {
+                    // Only the first table the schema lists is loaded.
+                    sheetName = excelSchema.Rows[0]["TABLE_NAME"].ToString();
+                }
+
+                excelSchema.Clear();
+                excelSchema.Dispose();
+
+                if(!String.IsNullOrEmpty(sheetName))
+                {
+                    using (OleDbCommand excelCommand = excelConnection.CreateCommand())
+                    {
+                        excelCommand.CommandText = "Select * From [" + sheetName + "]";
+                        excelCommand.CommandType = CommandType.Text;
+
+                        using (OleDbDataAdapter excelAdapter = new OleDbDataAdapter(excelCommand))
+                        {
+                            excelAdapter.Fill(dtTable);
+                        }
+                    }
+                }
+
+                excelConnection.Close();
             }
-
-            excelSchema.Clear();
-            excelSchema.Dispose();
-
-            if(!String.IsNullOrEmpty(sheetName))
-            {
-                OleDbCommand excelCommand = excelConnection.CreateCommand();
-
-                excelCommand.CommandText = "Select * From [" + sheetName + "]";
-                excelCommand.CommandType = CommandType.Text;
-
-                OleDbDataAdapter excelAdapter = new OleDbDataAdapter(excelCommand);
-                excelAdapter.Fill(dtTable);
-            }
-
-            excelConnection.Close();
 
             return dtTable;
         }
@@ -444,10 +464,10 @@ namespace CardOnFileProcessor
             request.Environment = _environment;
             request.EnvironmentType = _environmentType;
 
-            // The results are built by reading the file again from its saved path as CSV, not from
-            // the grid shown to the user. This read uses the CSV reader even when the loaded file
-            // was .xls or .xlsx.
-            DataTable processingTable = GetProcessedTable(GetDataTabletFromCSVFile(filelocation));
+            // The results are built by reading the file again from its saved path, not from the
+            // grid shown to the user, with the reader that its type took at upload.
+            DataTable processingTable = GetProcessedTable(GetFileType(filename).ToLower() == "csv" ?
+                GetDataTabletFromCSVFile(filelocation) : GetDataTableFromExcelFile(filelocation));
             
 
             foreach(DataRow row in processingTable.Rows)
@@ -456,13 +476,13 @@ namespace CardOnFileProcessor
 
                 GetCardOnFileOperation tokenOperation = new GetCardOnFileOperation();
 
-                // Only a 2- or 4-digit year is used. Any other length leaves the year empty, and
-                // Convert.ToInt32 of an empty string throws.
+                // A 4-digit year is cut to its last two digits. Any other is sent as it is, for the
+                // gateway to accept or refuse.
                 if (row.ItemArray[5].ToString().Length == 4)
                 {
                     expirationYear = row.ItemArray[5].ToString().Substring(2, 2);
                 }
-                else if(row.ItemArray[5].ToString().Length == 2)
+                else
                 {
                     expirationYear = row.ItemArray[5].ToString();
                 }

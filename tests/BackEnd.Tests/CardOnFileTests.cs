@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using CardOnFileProcessor.Logic.Token;
+using CardOnFileProcessor.Objects.CardOnFile;
 using Xunit;
 
 namespace BackEnd.Tests
@@ -156,21 +158,29 @@ namespace BackEnd.Tests
         {
             using (var program = new RunningProgram())
             {
+                // A one-digit year passes the upload checks and is refused by the gateway, not the run.
                 var rows = ProcessFile(program, Csv("1,Ann,Lee,4111111111111111,3,2030,P1", "2,Bob,Ray,4111111111111112,3,2030,P2",
-                    "3,Cy,Day,5500000000000004,12,30,P3", "4,Di,Fox,4111111111111111,11,2031,P4"));
+                    "3,Cy,Day,5500000000000004,12,30,P3", "4,Di,Fox,4111111111111111,11,2031,P4", "5,Ed,Gil,5500000000000004,12,7,P5"));
 
-                Assert.Equal(new[] { "Processed", "Invalid Card Information", "Processed", "Processed" }, rows.Select(r => r[1]));
-                Assert.Equal(new[] { false, true, false, false }, RedRows(program, "dgResult"));
+                Assert.Equal(new[] { "Processed", "Invalid Card Information", "Processed", "Processed", "Invalid Card Information" }, rows.Select(r => r[1]));
+                Assert.Equal(new[] { false, true, false, false, true }, RedRows(program, "dgResult"));
                 Assert.Matches("^[0-9A-F]{32}$", rows[0][0]);
                 Assert.Equal(rows[0][0], rows[3][0]);
                 Assert.NotEqual(rows[0][0], rows[2][0]);
                 Assert.Equal("", rows[1][0]);
                 Assert.StartsWith("Processed file: ", program.Control<Label>("lblFileProcess").Text);
             }
+
+            // The gateway's reason for a refused card comes back in the response.
+            var settings = ConfigurationManager.AppSettings;
+            string token = new GetTokenOperation().GetToken("D", "3", 4, settings["ClientId"], settings["Secret"]).AccessToken;
+            var refused = new GetCardOnFileOperation().GetCardOnFile(new CreateTokenRequest { APK = settings["APK"], Environment = "3", EnvironmentType = "D",
+                manual_card_data = new ManualCardData { CardNumber = "4111111111111112", ExpirationMonth = 3, ExpirationYear = 30 } }, "Bearer " + token);
+            Assert.Contains("CardNumber fails the check digit", refused.ResponseText);
         }
 
         [Fact]
-        public void ProcessFileWithRefusedCredentialsSendsNoRow()
+        public void ProcessFileWithRefusedCredentialsOrAMissingFileSendsNoRow()
         {
             var settings = ConfigurationManager.AppSettings;
             using (var program = new RunningProgram(() => new global::CardOnFileProcessor.CardOnFileProcessor(settings["APK"], settings["ClientId"], "not-the-secret")))
@@ -181,6 +191,18 @@ namespace BackEnd.Tests
                 Assert.Equal("Bad credentials!!", program.Control<Label>("lblWarning").Text);
                 Assert.Equal(0, program.Ui(() => program.Control<DataGridView>("dgResult").RowCount));
                 Assert.False(program.Ui(() => program.Control<Button>("btnSaveFile").Visible));
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is global::CardOnFileProcessor.Forms.ProcessingForm);
+            }
+
+            // A file gone before Process File: the window comes back with the reason.
+            using (var program = new RunningProgram())
+            {
+                string csv = Csv("1,Ann,Lee,4111111111111111,3,2030,P1");
+                Upload(program, csv);
+                File.Delete(csv);
+                program.Click("btnProcessFile");
+                program.Settle();
+                Assert.Contains(Path.GetFileName(csv), program.Control<Label>("lblWarning").Text);
                 Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is global::CardOnFileProcessor.Forms.ProcessingForm);
             }
         }

@@ -9,7 +9,7 @@ namespace CardOnFileProcessor.Objects
             /// Allows 1 to 13 characters, with no space at either end; for example "SW1A 1AA"
             /// passes and " 12345" fails.
             /// </summary>
-            public const string AddressPostalCode = @"^[a-zA-Z\d_\-]([a-zA-Z\d_\ \-]{0,11}[a-zA-Z\d_\-]$)?";
+            public const string AddressPostalCode = @"^[a-zA-Z\d_\-]([a-zA-Z\d_\ \-]{0,11}[a-zA-Z\d_\-])?$";
             /// <summary>
             /// Refuses names made only of punctuation or only of digits, for example "--" or
             /// "12-34".

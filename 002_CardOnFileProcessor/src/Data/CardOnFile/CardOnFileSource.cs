@@ -66,9 +66,18 @@ namespace CardOnFileProcessor.Data.CardOnFile
                     return response;
                 }
             }
-            catch (Exception)
+            catch (WebException ex) when (ex.Response != null)
             {
-                response.ResponseText = "Error with card information!!";
+                // The gateway's error body gives the reason; reading it disposes the error response.
+                using (WebResponse errorResponse = ex.Response)
+                using (StreamReader reader = new StreamReader(errorResponse.GetResponseStream()))
+                {
+                    response.ResponseText = "Error with card information!! " + reader.ReadToEnd();
+                }
+            }
+            catch (Exception ex)
+            {
+                response.ResponseText = "Error with card information!! " + ex.Message;
             }
 
             return response;
