@@ -128,15 +128,15 @@ namespace Melvetix.WebApi.Shared.Data
             bool mustCloseConnection = false;
             SqlCommand cmd = new SqlCommand();
             cmd.CommandTimeout = commandTimeOut;
-            PrepareCommand(cmd, connection, (SqlTransaction)null, commandType, commandText, commandParameters, out mustCloseConnection);
-            int num = cmd.ExecuteNonQuery();
+            PrepareCommand(cmd, connection, null, commandType, commandText, commandParameters, out mustCloseConnection);
+            int rowsAffected = cmd.ExecuteNonQuery();
             cmd.Parameters.Clear();
             if (mustCloseConnection)
             {
                 connection.Close();
                 connection.Dispose();
             }
-            return num;
+            return rowsAffected;
         }
         private static SqlDataReader ExecuteReader(SqlConnection connection, SqlTransaction transaction, int commandTimeOut, CommandType commandType, string commandText, SqlParameter[] commandParameters, SqlConnectionOwnership connectionOwnership)
         {
@@ -149,7 +149,7 @@ namespace Melvetix.WebApi.Shared.Data
             try
             {
                 PrepareCommand(cmd, connection, transaction, commandType, commandText, commandParameters, out mustCloseConnection);
-                SqlDataReader dataReader = (connectionOwnership == SqlConnectionOwnership.External) ? dataReader = cmd.ExecuteReader() : dataReader = cmd.ExecuteReader(CommandBehavior.CloseConnection);
+                SqlDataReader dataReader = (connectionOwnership == SqlConnectionOwnership.External) ? cmd.ExecuteReader() : cmd.ExecuteReader(CommandBehavior.CloseConnection);
                 bool canClear = true;
                 foreach (SqlParameter commandParameter in cmd.Parameters)
                 {
