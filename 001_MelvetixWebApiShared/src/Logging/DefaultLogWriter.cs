@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Text;
 using System.Web;
 using Microsoft.Practices.EnterpriseLibrary.Logging;
 
@@ -64,10 +63,9 @@ namespace Melvetix.WebApi.Shared.Logging
         {
 
             entry = new LogEntry();
-            StringBuilder extendedMessage = new StringBuilder(LogHelper.GetLoggingMessage(message, category));
             int priority = severity == TraceEventType.Information ? 1 : 9;
 
-            entry.Message = extendedMessage.ToString();
+            entry.Message = LogHelper.GetLoggingMessage(message, category);
             entry.TimeStamp = System.DateTime.Now;
             entry.Priority = priority;
             entry.Severity = severity;

@@ -18,20 +18,20 @@ namespace Melvetix.WebApi.Shared.Logic
         }
         public static byte[] Create512BitSalt(string value)
         {
-            var retFix = new byte[512 >> 3];
+            var salt = new byte[512 >> 3];
             var valueBytes = CryptoHelper.GetAsciiBytes(value);
-            for (var i = 0; i < retFix.Length; i++)
+            for (var i = 0; i < salt.Length; i++)
             {
                 if (i < valueBytes.Length)
                 {
-                    retFix[i] = valueBytes[i];
+                    salt[i] = valueBytes[i];
                 }
                 else
                 {
-                    retFix[i] = byte.MaxValue;
+                    salt[i] = byte.MaxValue;
                 }
             }
-            return retFix;
+            return salt;
         }
 	
     }
