@@ -75,7 +75,7 @@ namespace CardOnFileProcessor
 
                 if (GetFileType(fileBrowserDialog.SafeFileName).ToLower() == "csv")
                 {
-                    dtable = GetDataTabletFromCSVFile(fileBrowserDialog.FileName);
+                    dtable = GetDataTableFromCSVFile(fileBrowserDialog.FileName);
                     dgUploadFile.DataSource = dtable;
                 }
                 else if (GetFileType(fileBrowserDialog.SafeFileName).ToLower() == "xls" ||
@@ -292,7 +292,7 @@ namespace CardOnFileProcessor
         }
 
         //This method extract data from CSV file and returns it to bind the grid view.
-        private static DataTable GetDataTabletFromCSVFile(string csvFilePath)
+        private static DataTable GetDataTableFromCSVFile(string csvFilePath)
         {
             using (StreamReader sr = new StreamReader(csvFilePath))
             {
@@ -400,8 +400,6 @@ namespace CardOnFileProcessor
             
             if (result != null)
             {
-                CoFTokenResponse tokenResult = new CoFTokenResponse();
-                tokenResult.AccessToken = "Bearer " + result.AccessToken;
                 authorization = "Bearer " + result.AccessToken;
             }
 
@@ -438,19 +436,17 @@ namespace CardOnFileProcessor
         //This method appended CardOnFileToken column and Status to gridview to display Card On File token and Status of card.
         private static DataTable GetProcessedTable(DataTable processingTable)
         {
-            DataTable tempTable = new DataTable();
             // This returns the same table with the columns added; it does not make a copy.
-            tempTable = processingTable;
-            if(!tempTable.Columns.Contains("CardOnFileToken"))
+            if(!processingTable.Columns.Contains("CardOnFileToken"))
             {
-                tempTable.Columns.Add("CardOnFileToken", typeof(string));
+                processingTable.Columns.Add("CardOnFileToken", typeof(string));
             }
-            if(!tempTable.Columns.Contains("Status"))
+            if(!processingTable.Columns.Contains("Status"))
             {
-                tempTable.Columns.Add("Status", typeof(string));
+                processingTable.Columns.Add("Status", typeof(string));
             }
 
-            return tempTable;
+            return processingTable;
         }
 
         //This method get card on file token from API
@@ -467,7 +463,7 @@ namespace CardOnFileProcessor
             // The results are built by reading the file again from its saved path, not from the
             // grid shown to the user, with the reader that its type took at upload.
             DataTable processingTable = GetProcessedTable(GetFileType(filename).ToLower() == "csv" ?
-                GetDataTabletFromCSVFile(filelocation) : GetDataTableFromExcelFile(filelocation));
+                GetDataTableFromCSVFile(filelocation) : GetDataTableFromExcelFile(filelocation));
             
 
             foreach(DataRow row in processingTable.Rows)
@@ -571,7 +567,7 @@ namespace CardOnFileProcessor
             // The key is split on '-' into eight segments: segment 6 must parse as an integer and
             // segment 7 must be non-empty, or this throws. For a key ending "-41-P1", the product
             // id is 41 and the environment type is "P".
-            _environmentType = Convert.ToString(apkItems[7]).Substring(0, 1);
+            _environmentType = apkItems[7].Substring(0, 1);
             _productId = int.Parse(apkItems[6]);
 
             if (_environmentType == "D")
